@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIRateUs : MonoBehaviour
+{
+    void OnClick()
+    {
+        UniRate.Instance.RateIfNetworkAvailable();
+    }
+}
