@@ -10,7 +10,8 @@ public class AppEventHandlerData : ScriptableObject
 		AlleTro,
 		Wellanor,
 		Dradarel,
-		FreeWild
+		FreeWild,
+		JalviTra
 	}
 
 	[System.Serializable]

@@ -16,7 +16,7 @@ public class OpponentVehicle : Opponent
 
 	private void Start()
 	{
-		if (GameplayData.Direction == Direction.Normal)
+		if (GameplayData.Direction == GameDirection.Forward)
 		{
 			findIndicators ();
 			disableIndicator (Indicator.Left);
@@ -26,7 +26,7 @@ public class OpponentVehicle : Opponent
 
 	private void Update()
 	{
-		if (GameplayData.Direction == Direction.Normal)
+		if (GameplayData.Direction == GameDirection.Forward)
 			updateIndicators ();
 	}
 
