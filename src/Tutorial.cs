@@ -19,7 +19,8 @@ public class Tutorial : MonoBehaviour {
 		WaitInputLeft,
 		WaitInputRight,
 		WaitInputLeftOrRight,
-		FreeInput
+		FreeInput,
+		Out
 	};
 
 	[Header("Game Direction Forward")]

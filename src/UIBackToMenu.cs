@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIBackToMenu : MonoBehaviour
+{
+    void OnClick()
+    {
+        UIManager.Instance.OpenPanelSelect();
+
+        EventManager.OnEndRace();
+    }
+}

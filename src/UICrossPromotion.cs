@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UICrossPromotion : MonoBehaviour
+{
+    void OnClick()
+    {
+        AlleTro.Bridge.openUrl(Database.LoadUrlIconCrossPromotion(0));
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UISaveMe : MonoBehaviour
+{
+    void OnClick()
+    {
+        AdsManager.ShowIncentiviced();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UISound : MonoBehaviour
+{
+    void OnClick()
+    {
+        EventManager.OnSwitchSound();
+    }
+}
