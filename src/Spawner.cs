@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -15,6 +16,7 @@ public class Spawner : MonoBehaviour
 	public float turboGap = 200f;
 	public float tutorialTurboGap = 40f;
 	public float checkpointGap = 1000f;
+	public float explodedReleaseDelay = 2f; // secs
 
 	private List<PoolObj> usedObjs = new List<PoolObj> ();
 	private float nextOpponentZ;
@@ -27,6 +29,7 @@ public class Spawner : MonoBehaviour
 		EventManager.EndRace += endRaceHandler;
 		EventManager.TakeTurbo += takeTurboHandler;
 		EventManager.OpponentShot += opponentShotHandler;
+		EventManager.OpponentExplosion += opponentExplosionHandler;
 	}
 
 	private void OnDisable ()
@@ -35,6 +38,7 @@ public class Spawner : MonoBehaviour
 		EventManager.EndRace -= endRaceHandler;
 		EventManager.TakeTurbo -= takeTurboHandler;
 		EventManager.OpponentShot -= opponentShotHandler;
+		EventManager.OpponentExplosion -= opponentExplosionHandler;
 	}
 
 	private void startRaceHandler (object sender, StartRaceEventArgs e)
@@ -108,8 +112,27 @@ public class Spawner : MonoBehaviour
 
 	private void takeTurboHandler (object sender, TakeTurboEventArgs e)
 	{
+		releaseObj (e.Turbo);
+	}
+
+	// Blown-up opponents fly on ahead: they go back to the pool a little later.
+	private void opponentExplosionHandler (object sender, OpponentExplosionEventArgs e)
+	{
+		StartCoroutine (releaseLater (e.MyTransform.gameObject));
+	}
+
+	private IEnumerator releaseLater (GameObject obj)
+	{
+		yield return new WaitForSeconds (explodedReleaseDelay);
+		if (!obj.GetComponent<BoxCollider> ().enabled) {
+			releaseObj (obj);
+		}
+	}
+
+	private void releaseObj (GameObject obj)
+	{
 		for (int i = 0; i < usedObjs.Count; i++) {
-			if (usedObjs [i].Obj == e.Turbo) {
+			if (usedObjs [i].Obj == obj) {
 				release (usedObjs [i]);
 				return;
 			}

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+// The game's own scripts on the engine stand-in, each in a small scene built here.
+[Collection ("engine")]
+public class EngineTests : IDisposable
+{
+	private Player player;
+
+	public EngineTests ()
+	{
+		EngineHost.Reset ();
+	}
+
+	public void Dispose ()
+	{
+		if (player != null)
+		{
+			EventManager.StartRace -= player.StartRunningHandler;
+			EventManager.EndRace -= player.EndRunningHandler;
+			EventManager.PlayerChangeLane -= player.ChangeLaneHandler;
+		}
+		EngineHost.Reset ();
+		GameplayData.Playing = false;
+		GameplayData.Offgame = true;
+		GameplayData.GameplayState = Gameplay.State.None;
+	}
+
+	[Fact]
+	public void PlayerReachesTheLaneItIsToldToChangeTo ()
+	{
+		Player p = startRace ();
+		EventManager.OnPlayerChangeLane (Lane.MiddleRight);
+		EngineHost.Run (3f);
+		Assert.InRange (p.transform.position.x, 3.3f, 3.7f);
+		Assert.Same (Lane.MiddleRight, p.CurrentLane);
+	}
+
+	[Fact]
+	public void PlayerRunningIntoTheBackOfAnOpponentIsHitInFrontAndSlowsDown ()
+	{
+		Rigidbody rb = startRace ().GetComponent<Rigidbody> ();
+		opponent (12f);
+		PlayerHitEventArgs hit = null;
+		EventManager.PlayerHitEventHandler onHit = (s, e) => hit = hit ?? e;
+		EventManager.PlayerHit += onHit;
+		float before = 0f;
+		for (int i = 0; i < 300 && hit == null; i++)
+		{
+			before = rb.velocity.z;
+			EngineHost.Frame ();
+		}
+		EngineHost.Run (0.2f);
+		EventManager.PlayerHit -= onHit;
+		Assert.NotNull (hit);
+		Assert.True (hit.FrontHit);
+		Assert.True (rb.velocity.z < before - 5f, "speed " + rb.velocity.z + " was " + before);
+	}
+
+	[Fact]
+	public void PlayerCloseBehindAnOpponentTakesItsSlipstream ()
+	{
+		startRace ();
+		GameObject op = opponent (9f);
+		int combos = 0;
+		var enemies = new List<int> ();
+		EventManager.AddComboEventHandler onCombo = (s, e) => combos++;
+		EventManager.GetItemSlipSteamEventHandler onItem = (s, e) => enemies.Add (e.EnemyID);
+		EventManager.AddCombo += onCombo;
+		EventManager.GetItemSlipSteam += onItem;
+		EngineHost.Run (0.1f);
+		EventManager.AddCombo -= onCombo;
+		EventManager.GetItemSlipSteam -= onItem;
+		Assert.True (combos > 0);
+		Assert.Equal (new[] { op.transform.GetInstanceID () }, enemies);
+	}
+
+	[Fact]
+	public void PoolManagerFillsItsPoolsWithInactiveCopiesAndReportsLoading ()
+	{
+		var progress = new List<float> ();
+		EventManager.LoadingEventHandler onLoading = (s, e) => progress.Add (e.Progress);
+		EventManager.Loading += onLoading;
+		var go = new GameObject ("Pools");
+		go.SetActive (false);
+		PoolManager pools = go.AddComponent<PoolManager> ();
+		pools.poolList = new List<PoolManager.PoolData> { pool (PoolObjType.Opponent, "Car", 3), pool (PoolObjType.Turbo, "Turbo", 2) };
+		go.SetActive (true);
+		EngineHost.Run (0.1f);
+		EventManager.Loading -= onLoading;
+		Assert.Equal (1f, progress [progress.Count - 1], 3);
+		var names = new List<string> ();
+		foreach (GameObject root in EngineHost.Roots)
+		{
+			if (root.name.Contains ("]_"))
+			{
+				Assert.False (root.activeSelf);
+				names.Add (root.name);
+			}
+		}
+		Assert.Equal (new[] { "Opponent[0]_Car", "Opponent[1]_Car", "Opponent[2]_Car", "Turbo[0]_Turbo", "Turbo[1]_Turbo" }, names);
+	}
+
+	// The player, subscribed as Core does, in a race started with CoreConfig's default values.
+	private Player startRace ()
+	{
+		GameObject go = car ("Player", "Player", 0f);
+		player = go.AddComponent<PlayerVehicle> ();
+		go.SetActive (true);
+		EventManager.StartRace += player.StartRunningHandler;
+		EventManager.EndRace += player.EndRunningHandler;
+		EventManager.PlayerChangeLane += player.ChangeLaneHandler;
+		EventManager.OnStartRace (player, 0, new List<float> { 30f }, 50f, 100f, 15f, 3, 40f, 10f, 4f, 2f, -10f, 0.5f, default (ThemeId),
+			20f, 30f, 20f, -50f, 20f, -40f, 100f, 10f, 10f, 10f, GameDirection.Forward, GameShots.Off, 10f);
+		// What Gameplay sets when the race starts (its tutorial and clock are not part of these scenes).
+		GameplayData.Playing = true;
+		GameplayData.Pause = false;
+		GameplayData.Offgame = false;
+		GameplayData.TutorialActive = false;
+		GameplayData.IsTurboEnabled = false;
+		GameplayData.ComboAmount = 0;
+		GameplayData.RaceTime = 0f;
+		GameplayData.GameplayState = Gameplay.State.Racing;
+		return player;
+	}
+
+	// A running opponent in the middle lane, with the children Opponent and OpponentVehicle look for.
+	private static GameObject opponent (float z)
+	{
+		GameObject go = car ("Opponent", "Opponent", z);
+		child (go, "Model", "Untagged");
+		GameObject item = child (go, "ItemSlipsteam", "Untagged");
+		Animation anim = item.AddComponent<Animation> ();
+		anim.AddClip ("ItemSlipsteam_GameDirectionFW", 1f);
+		anim.AddClip ("ItemSlipsteam_GameDirectionBW", 1f);
+		item.AddComponent<Renderer> ().sharedMaterial = new Material ();
+		item.AddComponent<ItemSlipsteam> ();
+		child (go, "IndicatorLeft", "IndicatorLeft");
+		child (go, "IndicatorRight", "IndicatorRight");
+		go.AddComponent<OpponentVehicle> ();
+		go.SetActive (true);
+		EventManager.OnSpawnOpponent (Lane.Middle);
+		return go;
+	}
+
+	// A road car, built inactive so that the caller can finish it before it wakes.
+	private static GameObject car (string name, string layer, float z)
+	{
+		var go = new GameObject (name);
+		go.SetActive (false);
+		go.layer = LayerMask.NameToLayer (layer);
+		go.transform.position = new Vector3 (0f, 0f, z);
+		Rigidbody rb = go.AddComponent<Rigidbody> ();
+		rb.mass = 1000f;
+		rb.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+		BoxCollider box = go.AddComponent<BoxCollider> ();
+		box.size = new Vector3 (2f, 1.5f, 4.5f);
+		box.center = new Vector3 (0f, 0.75f, 0f);
+		return go;
+	}
+
+	private static GameObject child (GameObject parent, string name, string tag)
+	{
+		var go = new GameObject (name);
+		go.tag = tag;
+		go.transform.SetParent (parent.transform, false);
+		return go;
+	}
+
+	private static PoolManager.PoolData pool (PoolObjType type, string prefab, int amount)
+	{
+		var data = new PoolManager.PoolData { type = type, prefabs = new List<PoolManager.PoolData.PrefabData> () };
+		data.prefabs.Add (new PoolManager.PoolData.PrefabData { prefab = new GameObject (prefab), amount = amount });
+		return data;
+	}
+}
