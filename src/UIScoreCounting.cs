@@ -15,7 +15,7 @@ public class UIScoreCounting : MonoBehaviour
     {
         label = GetComponent<UILabel>();
         meters = 0;
-        counting = GameplayData.GameplayState == Gameplay.State.End;
+        counting = !GameplayData.Offgame;
     }
 
     void Update()
