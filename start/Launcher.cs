@@ -200,6 +200,8 @@ internal static class Launcher
 			int facing = Enumerable.Range (0, players.Count).OrderBy (i => Math.Abs (players [i].playerSelection.transform.position.x - x)).First ();
 			Console.WriteLine ("selection player " + (facing + 1));
 		}
+		AudioSource[] sources = scene.Root.GetComponentInChildren<SoundManager> ().GetComponentsInChildren<AudioSource> (true);
+		Console.WriteLine (AudioListener.pause ? "audio paused" : "audio playing:" + string.Concat (sources.Where (s => s.isPlaying).Select (s => " " + s.name)));
 	}
 
 	private static void widget (Transform t, string indent)
