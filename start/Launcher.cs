@@ -91,13 +91,25 @@ internal static class Launcher
 			EngineHost.Frame ();
 			break;
 		case "click":
-			GameObject target = find (arg);
+			bool hidden = words.Length > 2 && words [2] == "hidden";
+			GameObject target = find (arg, hidden);
 			if (target == null)
 			{
-				Console.WriteLine ("no active " + arg);
+				Console.WriteLine ("no " + (hidden ? string.Empty : "active ") + arg);
 				return;
 			}
-			target.SendMessage ("OnClick");
+			if (target.activeInHierarchy)
+			{
+				target.SendMessage ("OnClick");
+			}
+			else
+			{
+				// `click NAME hidden`: a button the edition hides (SendMessage skips inactive objects), OnClick called directly.
+				foreach (MonoBehaviour mb in target.GetComponentsInChildren<MonoBehaviour> (true).Where (c => c.transform == target.transform))
+				{
+					mb.GetType ().GetMethod ("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke (mb, null);
+				}
+			}
 			EngineHost.Frame ();
 			break;
 		case "choose":
@@ -150,10 +162,10 @@ internal static class Launcher
 		}
 	}
 
-	/// The active UI object of that name.
-	private static GameObject find (string name)
+	/// The active UI object of that name (or, with hidden, also an inactive one).
+	private static GameObject find (string name, bool hidden = false)
 	{
-		return scene.UiRoot.GetComponentsInChildren<Transform> (false).FirstOrDefault (t => t.name == name)?.gameObject;
+		return scene.UiRoot.GetComponentsInChildren<Transform> (hidden).FirstOrDefault (t => t.name == name)?.gameObject;
 	}
 
 	//-- show --------------------------------------------------------
@@ -190,7 +202,8 @@ internal static class Launcher
 			}
 			foreach (Transform t in traffic.OrderBy (t => t.position.z))
 			{
-				Console.WriteLine ("traffic " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
+				string lit = string.Concat (t.GetComponentsInChildren<Transform> (false).Where (c => c.tag == "IndicatorLeft" || c.tag == "IndicatorRight").Select (c => c.tag == "IndicatorLeft" ? " indicator left" : " indicator right"));
+				Console.WriteLine ("traffic " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m" + lit);
 			}
 		}
 		else if (GameplayData.Offgame && scene.Panels [1].activeInHierarchy && !scene.Panels [0].activeInHierarchy)

@@ -16,7 +16,9 @@ public class UserTests
 		File.WriteAllText (data, "{\"DevelopmentVersion\": [{\"androidVersion\": \"" + developmentVersion + "\", \"bundleId\": \"" + AppEventHandlerData.Instance.BundleId + "\"}]}");
 		Environment.SetEnvironmentVariable ("PARSE_DATA_FILE", data);
 		User user = User.Generate ();
-		for (int i = 0; i < 200 && user.Id == string.Empty; i++) {
+		// The answer sets the id, then marks it unsaved: wait for both, or SaveIdIfNeeded may run between the two.
+		FieldInfo idSaved = typeof (User).GetField ("idSaved", BindingFlags.NonPublic | BindingFlags.Instance);
+		for (int i = 0; i < 200 && savedId == string.Empty && (bool)idSaved.GetValue (user); i++) {
 			Thread.Sleep (10);
 		}
 		user.SaveIdIfNeeded ();

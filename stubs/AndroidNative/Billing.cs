@@ -108,7 +108,7 @@ public class AndroidInAppPurchaseManager
 
 	public void Purchase(string sku)
 	{
-		Console.WriteLine("[android] purchase \"" + sku + "\": billing unavailable");
+		Console.WriteLine("[android] purchase \"" + sku + "\": billing unavailable (response " + BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE + ")");
 		EngineHost.Later(1, delegate
 		{
 			ActionProductPurchased(new BillingResult(BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE, sku));

@@ -1,6 +1,6 @@
 // Stand-in for Android Native's Google Play services (GooglePlayConnection, GooglePlayManager and their results):
-// sign-in succeeds a frame later; leaderboards keep the best score submitted per board in memory; achievements
-// are recorded.
+// sign-in succeeds a frame later; leaderboards keep the best score submitted per board in memory; submitted
+// scores and achievements are recorded and printed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -116,7 +116,12 @@ public class GooglePlayManager
 
 	public void SubmitScoreById(string leaderboardId, long score)
 	{
-		if (connected && score > bestOf(leaderboardId))
+		if (!connected)
+		{
+			return;
+		}
+		Console.WriteLine("[android] leaderboard \"" + leaderboardId + "\": score " + score + " submitted");
+		if (score > bestOf(leaderboardId))
 		{
 			bestScores[leaderboardId] = score;
 		}
