@@ -118,7 +118,7 @@ public class Gameplay : MonoBehaviour
 	{
 		float z = GameplayData.Player.transform.position.z;
 		if (!GameplayData.TutorialActive) {
-			drivenMeters += Mathf.Abs (z - lastPlayerZ);
+			drivenMeters += z - lastPlayerZ;
 		}
 		lastPlayerZ = z;
 		GameplayData.TotalMeters = drivenMeters + bonusMeters;

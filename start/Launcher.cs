@@ -192,6 +192,7 @@ internal static class Launcher
 			Console.WriteLine (string.Format (inv, "player lane {0}, distance {1} m, speed {2:0.0} m/s", lane (player.position.x), (int)GameplayData.TotalMeters, GameplayData.Player.GetComponent<Rigidbody> ().velocity.z));
 			Console.WriteLine (string.Format (inv, "camera {0:0.0} m behind, {1:0.0} m up", player.position.z - cam.position.z, cam.position.y - player.position.y));
 			var traffic = new List<Transform> ();
+			var shots = new List<Transform> ();
 			foreach (GameObject root in EngineHost.Roots)
 			{
 				Opponent opponent = root.activeInHierarchy ? root.GetComponent<Opponent> () : null;
@@ -199,11 +200,19 @@ internal static class Launcher
 				{
 					traffic.Add (opponent.transform);
 				}
+				else if (root.activeInHierarchy && root.GetComponent<ShotTrigger> () != null)
+				{
+					shots.Add (root.transform);
+				}
 			}
 			foreach (Transform t in traffic.OrderBy (t => t.position.z))
 			{
 				string lit = string.Concat (t.GetComponentsInChildren<Transform> (false).Where (c => c.tag == "IndicatorLeft" || c.tag == "IndicatorRight").Select (c => c.tag == "IndicatorLeft" ? " indicator left" : " indicator right"));
 				Console.WriteLine ("traffic " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m" + lit);
+			}
+			foreach (Transform t in shots.OrderBy (t => t.position.z))
+			{
+				Console.WriteLine ("shot " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
 			}
 		}
 		else if (GameplayData.Offgame && scene.Panels [1].activeInHierarchy && !scene.Panels [0].activeInHierarchy)

@@ -240,8 +240,8 @@ internal sealed class Scene
 
 		if (!animal)
 		{
-			child (model, "IndicatorLeft").tag = "IndicatorLeft";
-			child (model, "IndicatorRight").tag = "IndicatorRight";
+			child (model, "IndicatorLeft", false).tag = "IndicatorLeft";
+			child (model, "IndicatorRight", false).tag = "IndicatorRight";
 		}
 		return go;
 	}
