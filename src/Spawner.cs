@@ -30,6 +30,7 @@ public class Spawner : MonoBehaviour
 		EventManager.TakeTurbo += takeTurboHandler;
 		EventManager.OpponentShot += opponentShotHandler;
 		EventManager.OpponentExplosion += opponentExplosionHandler;
+		EventManager.ShotHitPlayer += shotHitPlayerHandler;
 	}
 
 	private void OnDisable ()
@@ -39,6 +40,7 @@ public class Spawner : MonoBehaviour
 		EventManager.TakeTurbo -= takeTurboHandler;
 		EventManager.OpponentShot -= opponentShotHandler;
 		EventManager.OpponentExplosion -= opponentExplosionHandler;
+		EventManager.ShotHitPlayer -= shotHitPlayerHandler;
 	}
 
 	private void startRaceHandler (object sender, StartRaceEventArgs e)
@@ -59,7 +61,7 @@ public class Spawner : MonoBehaviour
 	{
 		if (GameplayData.Playing && !GameplayData.Pause) {
 			float playerZ = GameplayData.Player.transform.position.z;
-			bool tutorialTurbo = GameplayData.TutorialActive && GameplayData.TutorialStep == Tutorial.TutorialStep.Turbo;
+			bool tutorialTurbo = isTutorialTurbo ();
 			while (nextOpponentZ < playerZ + spawnDistance) {
 				if (!tutorialTurbo) {
 					spawn (PoolObjType.Opponent, nextOpponentZ);
@@ -71,11 +73,18 @@ public class Spawner : MonoBehaviour
 				nextTurboZ += tutorialTurbo ? tutorialTurboGap : turboGap;
 			}
 			while (nextCheckpointZ < playerZ + spawnDistance) {
-				spawn (PoolObjType.Checkpoint, nextCheckpointZ);
+				if (!GameplayData.TutorialActive) {
+					spawn (PoolObjType.Checkpoint, nextCheckpointZ);
+				}
 				nextCheckpointZ += checkpointGap;
 			}
 			releaseBehind (playerZ);
 		}
+	}
+
+	private bool isTutorialTurbo ()
+	{
+		return GameplayData.TutorialActive && GameplayData.TutorialStep == Tutorial.TutorialStep.Turbo;
 	}
 
 	private PoolObj spawn (PoolObjType type, float z)
@@ -85,7 +94,7 @@ public class Spawner : MonoBehaviour
 			return null;
 		}
 		Lane lane = EventManager.OnSpawnFreeObj (obj).LaneIni;
-		if (GameplayData.TutorialActive) {
+		if (type == PoolObjType.Opponent && GameplayData.TutorialActive || type == PoolObjType.Turbo && isTutorialTurbo ()) {
 			lane = GameplayData.Player.NewLane;
 		}
 		float x = (type == PoolObjType.Checkpoint) ? 0f : lane.Pos;
@@ -113,6 +122,11 @@ public class Spawner : MonoBehaviour
 	private void takeTurboHandler (object sender, TakeTurboEventArgs e)
 	{
 		releaseObj (e.Turbo);
+	}
+
+	private void shotHitPlayerHandler (object sender, ShotHitPlayerEventArgs e)
+	{
+		releaseObj (e.Shot);
 	}
 
 	// Blown-up opponents fly on ahead: they go back to the pool a little later.
