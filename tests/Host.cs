@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
 
 /// <summary>
 /// Runs the console program (Start.dll, built beside the tests) as a process of its own, so that each run
@@ -52,5 +56,37 @@ public static class Host
 			}
 			return output [0].Result + output [1].Result;
 		}
+	}
+
+	/// Each command with what it printed, in order.
+	public static List<string> Blocks (string output)
+	{
+		return Regex.Split (output, "^> ", RegexOptions.Multiline).Skip (1).ToList ();
+	}
+
+	/// What each `show` printed, in order.
+	public static List<string> Shows (string output)
+	{
+		return Blocks (output).Where (b => b.StartsWith ("show\n")).ToList ();
+	}
+
+	/// The number that the pattern's group matches in the text.
+	public static float Number (string text, string pattern)
+	{
+		Match m = Regex.Match (text, pattern);
+		Assert.True (m.Success, "no \"" + pattern + "\" in:\n" + text);
+		return float.Parse (m.Groups [1].Value, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// The saved-settings file.
+	public static Dictionary<string, JsonElement> Saved (string file)
+	{
+		return JsonSerializer.Deserialize<Dictionary<string, JsonElement>> (File.ReadAllText (file));
+	}
+
+	/// The last line of a `show`: what the speaker plays.
+	public static string Audio (string block)
+	{
+		return block.TrimEnd ().Split ('\n').Last ();
 	}
 }

@@ -62,7 +62,7 @@ public class RaceTests : IDisposable
 
 	private static List<Show> shows (string output)
 	{
-		return Regex.Split (output, "^> ", RegexOptions.Multiline).Where (b => b.StartsWith ("show\n")).Select (b => new Show (b)).ToList ();
+		return Host.Shows (output).Select (b => new Show (b)).ToList ();
 	}
 
 	private static string every (float seconds, int count)

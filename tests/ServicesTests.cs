@@ -23,17 +23,6 @@ public class ServicesTests
 		return output;
 	}
 
-	/// Each command with what it printed, in order.
-	private static List<string> blocks (string output)
-	{
-		return Regex.Split (output, "^> ", RegexOptions.Multiline).Skip (1).ToList ();
-	}
-
-	private static string audio (string block)
-	{
-		return block.TrimEnd ().Split ('\n').Last ();
-	}
-
 	/// The seven notifications of the data, as the stand-in prints them.
 	private static string notifications ()
 	{
@@ -45,7 +34,7 @@ public class ServicesTests
 	{
 		const int highscore = 20000;
 		string output = run ("wait 3\nshow", "{\"Highscore\":" + highscore + "}");
-		string start = blocks (output) [0];
+		string start = Host.Blocks (output) [0];
 		string signedIn = "[android] google play: signed in\n";
 		string report = "[android] leaderboard \"" + data.LeaderboardId + "\": score " + highscore + " submitted\n";
 		Assert.Contains (signedIn, start);
@@ -55,13 +44,13 @@ public class ServicesTests
 		{
 			Assert.Equal (highscore >= data.AchievementPoints [i], output.Contains ("[android] achievement unlocked: " + data.Achievements [i] + "\n"));
 		}
-		Assert.Contains ("  label Highscore \"" + highscore + "\"\n", blocks (output) [1]);
+		Assert.Contains ("  label Highscore \"" + highscore + "\"\n", Host.Blocks (output) [1]);
 	}
 
 	[Fact]
 	public void BackgroundSchedulesTheSevenNotificationsAndForegroundCancelsThem ()
 	{
-		List<string> b = blocks (run ("wait 3\nbackground\nforeground"));
+		List<string> b = Host.Blocks (run ("wait 3\nbackground\nforeground"));
 		Assert.Equal (7, data.NotificationsTime.Length);
 		Assert.Equal ("background\n" + notifications (), b [1]);
 		Assert.Equal ("foreground\n[android] notifications cancelled (7)\n", b [2]);
@@ -70,7 +59,7 @@ public class ServicesTests
 	[Fact]
 	public void BackKeyOpensTheQuitDialogNoStaysYesSchedulesTheNotificationsAndQuits ()
 	{
-		List<string> b = blocks (run ("wait 3\nkey escape\nanswer no\nshow\nkey escape\nanswer yes\nshow"));
+		List<string> b = Host.Blocks (run ("wait 3\nkey escape\nanswer no\nshow\nkey escape\nanswer yes\nshow"));
 		string dialog = "[android] dialog \"Quit\": Are you sure you want to quit app? (Yes/No)\n";
 		Assert.Equal ("key escape\n" + dialog, b [1]);
 		Assert.Equal ("answer no\n", b [2]);
@@ -86,11 +75,11 @@ public class ServicesTests
 	public void BuyingNoAdsIsRefusedWithBillingUnavailableAndUnlocksNothing ()
 	{
 		string file = Host.TempPrefs ();
-		List<string> b = blocks (run ("wait 3\nclick NoAds hidden\nwait 1\nshow\nbackground", null, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file }));
+		List<string> b = Host.Blocks (run ("wait 3\nclick NoAds hidden\nwait 1\nshow\nbackground", null, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file }));
 		Assert.Equal ("click NoAds hidden\n[android] purchase \"" + data.noAdsProduct.productId + "\": billing unavailable (response 3)\n", b [1]);
 		Assert.Equal ("wait 1\n", b [2]);
 		Assert.DoesNotContain ("NoAds", b [3]);
-		Assert.DoesNotContain (" buy", audio (b [3]));
+		Assert.DoesNotContain (" buy", Host.Audio (b [3]));
 		Dictionary<string, JsonElement> saved = JsonSerializer.Deserialize<Dictionary<string, JsonElement>> (File.ReadAllText (file));
 		Assert.False (saved.TryGetValue ("NoAds", out JsonElement noAds) && noAds.GetInt32 () == 1);
 	}
@@ -99,16 +88,16 @@ public class ServicesTests
 	[Fact]
 	public void StartUpAndEndOfRaceInterstitialsPauseTheSoundWhileTheyShow ()
 	{
-		List<string> b = blocks (run ("wait 3\nshow\nwait 2\nshow\nclick Play\nwait 400\nclick Menu\nshow\nwait 2.5\nshow", "{\"TutorialDone\":1}"));
+		List<string> b = Host.Blocks (run ("wait 3\nshow\nwait 2\nshow\nclick Play\nwait 400\nclick Menu\nshow\nwait 2.5\nshow", "{\"TutorialDone\":1}"));
 		Assert.Matches ("\\[admob\\] interstitial ad \"[^\"]+\" shows\n", b [0]);
-		Assert.Equal ("audio paused", audio (b [1]));
+		Assert.Equal ("audio paused", Host.Audio (b [1]));
 		Assert.Matches ("\\[admob\\] interstitial ad \"[^\"]+\" closes\n", b [2]);
-		Assert.StartsWith ("audio playing:", audio (b [3]));
+		Assert.StartsWith ("audio playing:", Host.Audio (b [3]));
 		Assert.Equal ("click Menu\n[heyzap] interstitial ad \"main-menu\" shows\n", b [6]);
 		Assert.Contains ("panel PanelSelect\n", b [7]);
-		Assert.Equal ("audio paused", audio (b [7]));
+		Assert.Equal ("audio paused", Host.Audio (b [7]));
 		Assert.Equal ("wait 2.5\n[heyzap] interstitial ad \"main-menu\" closes\n", b [8]);
-		Assert.StartsWith ("audio playing:", audio (b [9]));
+		Assert.StartsWith ("audio playing:", Host.Audio (b [9]));
 	}
 
 	[Fact]
@@ -117,7 +106,7 @@ public class ServicesTests
 		string promotions = Path.Combine (Path.GetDirectoryName (Host.TempPrefs ()), "Promotions.json");
 		File.WriteAllText (promotions, "{\"icons\": [{\"order\": 3, \"url\": \"https://example.com/c\", \"title\": \"C\"}, " +
 			"{\"order\": 1, \"url\": \"https://example.com/a\", \"title\": \"A\"}, {\"order\": 2, \"url\": \"https://example.com/b\", \"title\": \"B\"}]}");
-		List<string> b = blocks (run ("wait 3\nshow\nclick CrossPromotion", null, new Dictionary<string, string> { ["CROSSPROMOTIONS_FILE"] = promotions }));
+		List<string> b = Host.Blocks (run ("wait 3\nshow\nclick CrossPromotion", null, new Dictionary<string, string> { ["CROSSPROMOTIONS_FILE"] = promotions }));
 		Assert.Contains ("  button CrossPromotion\n  texture Icon\n", b [1]);
 		Assert.Equal ("click CrossPromotion\n[app] open url https://example.com/a\n", b [2]);
 	}
@@ -125,14 +114,14 @@ public class ServicesTests
 	[Fact]
 	public void RateUsOpensTheRatingPage ()
 	{
-		List<string> b = blocks (run ("wait 3\nclick Options\nclick RateUs"));
+		List<string> b = Host.Blocks (run ("wait 3\nclick Options\nclick RateUs"));
 		Assert.Equal ("click RateUs\n[unirate] rating page opens\n", b [2]);
 	}
 
 	[Fact]
 	public void ChoosingALanguageSetsItAndThePopupShowsIt ()
 	{
-		List<string> b = blocks (run ("wait 3\nclick Options\nshow\nchoose Language Spanish\nshow"));
+		List<string> b = Host.Blocks (run ("wait 3\nclick Options\nshow\nchoose Language Spanish\nshow"));
 		Assert.Contains ("  popup Language \"English\"\n", b [2]);
 		Assert.Equal ("choose Language Spanish\n[ngui] popup \"Language\": Spanish\n[ngui] language Spanish\n", b [3]);
 		Assert.Contains ("  popup Language \"Spanish\"\n", b [4]);
