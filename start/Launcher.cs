@@ -14,6 +14,7 @@ internal static class Launcher
 {
 	private static readonly CultureInfo inv = CultureInfo.InvariantCulture;
 	private static Scene scene;
+	private static bool background;
 
 	public static int Main (string[] args)
 	{
@@ -29,6 +30,7 @@ internal static class Launcher
 			}
 		}
 		scene.Root.SetActive (true);
+		EngineHost.Frame ();
 
 		string line;
 		while (!EngineHost.QuitRequested && (line = Console.In.ReadLine ()) != null)
@@ -52,6 +54,11 @@ internal static class Launcher
 				Console.WriteLine ("[error] " + e);
 			}
 		}
+		if (!EngineHost.QuitRequested)
+		{
+			// `quit` and the end of input end the app as the quit dialog's Yes does.
+			Application.Quit ();
+		}
 		return 0;
 	}
 
@@ -66,7 +73,7 @@ internal static class Launcher
 		string value = assignment.Substring (eq + 1);
 		try
 		{
-			field.SetValue (scene.Config, field.FieldType.IsEnum ? Enum.Parse (field.FieldType, value, true) : Convert.ChangeType (value, field.FieldType, inv));
+			field.SetValue (scene.Config, field.FieldType.IsEnum ? Enum.Parse (field.FieldType, Enum.GetNames (field.FieldType).First (n => n.Equals (value, StringComparison.OrdinalIgnoreCase))) : Convert.ChangeType (value, field.FieldType, inv));
 			return null;
 		}
 		catch (Exception)
@@ -79,6 +86,12 @@ internal static class Launcher
 	{
 		string[] words = line.Split ((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
 		string arg = words.Length > 1 ? words [1] : string.Empty;
+		string cover = covered (words [0]);
+		if (cover != null)
+		{
+			Console.WriteLine (cover);
+			return;
+		}
 		switch (words [0])
 		{
 		case "tap":
@@ -140,9 +153,15 @@ internal static class Launcher
 			break;
 		case "background":
 			EngineHost.ApplicationPause (true);
+			background = true;
 			break;
 		case "foreground":
+			background = false;
 			EngineHost.ApplicationPause (false);
+			EngineHost.Frame ();
+			break;
+		case "signout":
+			AndroidNativeHost.SignOut ();
 			EngineHost.Frame ();
 			break;
 		case "wait":
@@ -157,9 +176,24 @@ internal static class Launcher
 			show ();
 			break;
 		default:
-			Console.WriteLine ("unknown command; commands: tap left|right, click NAME, choose NAME ITEM, key escape, answer yes|no, background, foreground, wait SECONDS, show, quit");
+			Console.WriteLine ("unknown command; commands: tap left|right, click NAME, choose NAME ITEM, key escape, answer yes|no, background, foreground, signout, wait SECONDS, show, quit");
 			break;
 		}
+	}
+
+	/// Why the command reaches nothing: the app is in the background (no frames, no input), or an ad, a video or
+	/// the loading panel covers the screen (no tap or click); null when it runs.
+	private static string covered (string command)
+	{
+		if (background && command != "foreground" && command != "show")
+		{
+			return "the app is in the background";
+		}
+		if (command != "tap" && command != "click" && command != "choose")
+		{
+			return null;
+		}
+		return EngineHost.Covering > 0 ? "an ad covers the screen" : scene.Panels [0].activeInHierarchy ? "the loading panel covers the screen" : null;
 	}
 
 	/// The active UI object of that name (or, with hidden, also an inactive one).
@@ -193,6 +227,7 @@ internal static class Launcher
 			Console.WriteLine (string.Format (inv, "camera {0:0.0} m behind, {1:0.0} m up", player.position.z - cam.position.z, cam.position.y - player.position.y));
 			var traffic = new List<Transform> ();
 			var shots = new List<Transform> ();
+			var turbos = new List<Transform> ();
 			foreach (GameObject root in EngineHost.Roots)
 			{
 				Opponent opponent = root.activeInHierarchy ? root.GetComponent<Opponent> () : null;
@@ -204,6 +239,10 @@ internal static class Launcher
 				{
 					shots.Add (root.transform);
 				}
+				else if (root.activeInHierarchy && root.GetComponent<TurboTrigger> () != null)
+				{
+					turbos.Add (root.transform);
+				}
 			}
 			foreach (Transform t in traffic.OrderBy (t => t.position.z))
 			{
@@ -213,6 +252,10 @@ internal static class Launcher
 			foreach (Transform t in shots.OrderBy (t => t.position.z))
 			{
 				Console.WriteLine ("shot " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
+			}
+			foreach (Transform t in turbos.OrderBy (t => t.position.z))
+			{
+				Console.WriteLine ("turbo " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
 			}
 		}
 		else if (GameplayData.Offgame && scene.Panels [1].activeInHierarchy && !scene.Panels [0].activeInHierarchy)

@@ -15,7 +15,7 @@ using Xunit;
 public class RaceTests : IDisposable
 {
 	private static readonly string[] lanes = { "Left", "MiddleLeft", "Middle", "MiddleRight", "Right" };
-	private const string play = "wait 3\nclick Play\nwait 2\n"; // the race has run for half a second
+	private const string play = "wait 4.5\nclick Play\nwait 2\n"; // the race has run for half a second
 	private const string tutorialDone = "{\"TutorialDone\":1}";
 
 	/// What one `show` printed.
@@ -110,7 +110,7 @@ public class RaceTests : IDisposable
 		List<Show> s = shows (output);
 		int i = s.FindIndex (b => b.Label ("Combo") != null);
 		Assert.True (i > 0, "no combo in a minute");
-		Assert.Matches ("^x[1-9]$", s [i].Label ("Combo"));
+		Assert.Matches ("^x[1-9]$", s [i + 1].Label ("Combo")); // the label's text is set a frame after its group shows
 		Assert.Equal ("COMBO +10", s [i].Label ("AddScore"));
 		Assert.True (s [i].Distance >= s [i - 1].Distance + 10, "the combo's meters: " + s [i - 1].Distance + " -> " + s [i].Distance);
 		int end = s.FindIndex (i, b => b.Label ("Combo") == null);
@@ -128,13 +128,15 @@ public class RaceTests : IDisposable
 		int on = s.FindIndex (b => b.Has ("sprite TurboBar"));
 		Assert.True (on > 0, "no turbo");
 		int[] taken = s.Take (on).Select (b => b.Label ("Turbos")).Where (t => t != null).Distinct ().Select (int.Parse).ToArray ();
-		Assert.Equal (Enumerable.Range (3 - taken.Length, taken.Length), taken);
+		// counting up to 2 (two items may be taken between two shows)
+		Assert.True (taken.Last () is > 0 and < 3 && taken.SequenceEqual (taken.Order ()), string.Join (", ", taken));
 		Assert.Equal ("3", s [on].Label ("Turbos"));
 		int off = s.FindIndex (on, b => !b.Has ("sprite TurboBar"));
 		Assert.True (off > 0, "the turbo does not end");
 		Assert.True (s.Skip (on).Take (off - on).Max (b => b.Speed) > 80f, "no turbo speed");
 		Assert.InRange ((off - on) * 0.5f, 9.5f, 10.5f);
-		Assert.InRange (int.Parse (s [off].Label ("Turbos")), 0, 1); // counting anew (the tutorial's items may still be ahead)
+		// counting anew (the tutorial's items may still be ahead); the label follows a frame after the bar
+		Assert.InRange (int.Parse (s [off + 1].Label ("Turbos")), 0, 1);
 	}
 
 	[Fact]

@@ -34,7 +34,7 @@ public class ServicesTests
 	{
 		const int highscore = 20000;
 		string output = run ("wait 3\nshow", "{\"Highscore\":" + highscore + "}");
-		string start = Host.Blocks (output) [0];
+		string start = output.Substring (0, output.IndexOf ("> show"));
 		string signedIn = "[android] google play: signed in\n";
 		string report = "[android] leaderboard \"" + data.LeaderboardId + "\": score " + highscore + " submitted\n";
 		Assert.Contains (signedIn, start);
@@ -45,6 +45,15 @@ public class ServicesTests
 			Assert.Equal (highscore >= data.AchievementPoints [i], output.Contains ("[android] achievement unlocked: " + data.Achievements [i] + "\n"));
 		}
 		Assert.Contains ("  label Highscore \"" + highscore + "\"\n", Host.Blocks (output) [1]);
+	}
+
+	[Fact]
+	public void SigningOutOfGooglePlayIsSaved ()
+	{
+		string file = Host.TempPrefs ();
+		List<string> b = Host.Blocks (run ("wait 3\nsignout", null, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file }));
+		Assert.Equal ("signout\n[android] google play: signed out\n", b [1]);
+		Assert.Equal (0, Host.Saved (file) ["PlayerConnected"].GetInt32 ());
 	}
 
 	[Fact]
@@ -119,11 +128,13 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void ChoosingALanguageSetsItAndThePopupShowsIt ()
+	public void ChoosingALanguageSetsItAndThePopupShowsItAfterANewStartToo ()
 	{
-		List<string> b = Host.Blocks (run ("wait 3\nclick Options\nshow\nchoose Language Spanish\nshow"));
+		string file = Host.TempPrefs ();
+		List<string> b = Host.Blocks (run ("wait 3\nclick Options\nshow\nchoose Language Spanish\nshow", null, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file }));
 		Assert.Contains ("  popup Language \"English\"\n", b [2]);
 		Assert.Equal ("choose Language Spanish\n[ngui] popup \"Language\": Spanish\n[ngui] language Spanish\n", b [3]);
 		Assert.Contains ("  popup Language \"Spanish\"\n", b [4]);
+		Assert.Contains ("  popup Language \"Spanish\"\n", Host.Blocks (run ("wait 3\nclick Options\nshow", null, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file })) [2]);
 	}
 }

@@ -49,11 +49,13 @@ public class StartTests
 		}
 	}
 
-	[Fact]
-	public void TheFullEditionsUnlocksAreSaved ()
+	[Theory]
+	[InlineData ("background")]
+	[InlineData ("quit")]
+	public void TheFullEditionsUnlocksAreSaved (string leaving)
 	{
 		string file = Host.TempPrefs ();
-		string output = Host.Run ("wait 3\nbackground", new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file });
+		string output = Host.Run ("wait 3\n" + leaving, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file });
 		Assert.DoesNotContain ("[error]", output);
 		Dictionary<string, JsonElement> saved = Host.Saved (file);
 		Assert.All (new[] { "UnlockPlayer0", "UnlockPlayer1", "UnlockPlayer2", "UnlockAll" }, key => Assert.True (StartTests.saved (saved, key), key));
@@ -62,7 +64,7 @@ public class StartTests
 	[Fact]
 	public void PlayFadesOutAndStartsTheRaceOneAndAHalfSecondsLater ()
 	{
-		string output = Host.Run ("wait 3\nclick Play\nwait 0.5\nshow\nwait 0.9\nshow\nwait 0.2\nshow\nwait 0.5\nshow");
+		string output = Host.Run ("wait 4.5\nclick Play\nwait 0.5\nshow\nwait 0.9\nshow\nwait 0.2\nshow\nwait 0.5\nshow");
 		Assert.DoesNotContain ("[error]", output);
 		List<string> s = Host.Shows (output);
 		Assert.Contains ("sprite Fade\n", s [0]);

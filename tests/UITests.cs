@@ -21,7 +21,7 @@ public class UITests
     /// A race without the tutorial, the commands repeated while it lasts, then the tail.
     private static string race(string commands, float seconds, string file, string tail = "")
     {
-        string output = Host.Run("wait 3\nclick Play\n" + repeat(commands, seconds) + tail, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file });
+        string output = Host.Run("wait 4.5\nclick Play\n" + repeat(commands, seconds) + tail, new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = file });
         Assert.DoesNotContain("[error]", output);
         return output;
     }
@@ -69,7 +69,7 @@ public class UITests
     public void TheSaveMeCountdownRunsFromFiveAndThenTheScoreOpens()
     {
         List<string> s = Host.Shows(race("wait 0.5\nshow\n", 0.5f, Host.TempPrefs("{\"TutorialDone\":1}")));
-        int first = s.FindIndex(x => x.Contains("panel PanelSaveMe\n"));
+        int first = s.FindIndex(x => Regex.IsMatch(x, "label SaveMeTimer \"\\d\"")); // the timer's text is set a frame after the panel opens
         Assert.True(first > 0, "no save-me panel");
         List<int> timer = s.Skip(first).TakeWhile(x => x.Contains("panel PanelSaveMe\n")).Select(x => (int)Host.Number(x, "label SaveMeTimer \"(\\d)\"")).ToList();
         Assert.Equal(5, timer.First());
@@ -120,10 +120,10 @@ public class UITests
         Assert.Equal(1, Host.Saved(notSignedIn)["ShowingLeaderboard"].GetInt32());
 
         string wished = Host.TempPrefs("{\"ShowingLeaderboard\":1}");
-        output = Host.Run("wait 3\nbackground\nclick Options\nclick Leaderboard", new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = wished });
+        output = Host.Run("wait 3\nclick Options\nclick Leaderboard", new Dictionary<string, string> { ["PLAYERPREFS_FILE"] = wished });
         Assert.DoesNotContain("[error]", output);
         List<string> b = Host.Blocks(output);
-        Assert.Matches("signed in\n\\[android\\] leaderboard \"[^\"]+\": best score 0\n", b[0]);
+        Assert.Matches("signed in\n\\[android\\] leaderboard \"[^\"]+\": best score 0\n", output.Substring(0, output.IndexOf("> wait 3")));
         Assert.Equal(0, Host.Saved(wished)["ShowingLeaderboard"].GetInt32());
         Assert.Matches("^click Leaderboard\n\\[android\\] leaderboard \"[^\"]+\": best score 0\n", b.Last());
     }

@@ -51,9 +51,11 @@ public class AdMobAds
 		}
 		loaded = false;
 		Console.WriteLine("[admob] interstitial ad \"" + adUnitId + "\" shows");
+		EngineHost.Covering++;
 		OnAdOpening?.Invoke(this, EventArgs.Empty);
 		EngineHost.Later(ShowFrames, delegate
 		{
+			EngineHost.Covering--;
 			Console.WriteLine("[admob] interstitial ad \"" + adUnitId + "\" closes");
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		});

@@ -73,9 +73,11 @@ namespace Heyzap
 				return;
 			}
 			Console.WriteLine("[heyzap] " + name + " \"" + tag + "\" shows");
+			EngineHost.Covering++;
 			tell("show", tag);
 			EngineHost.Later(ShowFrames, delegate
 			{
+				EngineHost.Covering--;
 				Console.WriteLine("[heyzap] " + name + " \"" + tag + "\" closes");
 				if (rewarded)
 				{

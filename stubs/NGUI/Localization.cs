@@ -1,5 +1,6 @@
 // Stand-in for NGUI's Localization: the known languages are the columns after the first in the header row of
-// Resources/Localization.csv beside the program; the current language is the first until one is set.
+// Resources/Localization.csv beside the program; the current language is the one kept in PlayerPrefs (key
+// Language), else the first, and setting one keeps it there.
 using System;
 using System.IO;
 using System.Linq;
@@ -29,13 +30,14 @@ public static class Localization
 		{
 			if (current == null && knownLanguages != null && knownLanguages.Length > 0)
 			{
-				current = knownLanguages[0];
+				current = UnityEngine.PlayerPrefs.GetString("Language", knownLanguages[0]);
 			}
 			return current;
 		}
 		set
 		{
 			current = value;
+			UnityEngine.PlayerPrefs.SetString("Language", value);
 			Console.WriteLine("[ngui] language " + value);
 		}
 	}

@@ -31,6 +31,9 @@ namespace UnityEngine
 		// host member
 		public static bool QuitRequested { get; internal set; }
 
+		// host member: the full-screen views (ads, videos) that the stand-ins show now, covering the screen
+		public static int Covering { get; set; }
+
 		// host member
 		public static List<GameObject> Roots
 		{
@@ -61,6 +64,7 @@ namespace UnityEngine
 			Time.timeScale = 1;
 			AudioListener.pause = false;
 			QuitRequested = false;
+			Covering = 0;
 		}
 
 		// host member
