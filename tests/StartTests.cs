@@ -64,7 +64,7 @@ public class StartTests
 	[Fact]
 	public void PlayFadesOutAndStartsTheRaceOneAndAHalfSecondsLater ()
 	{
-		string output = Host.Run ("wait 4.5\nclick Play\nwait 0.5\nshow\nwait 0.9\nshow\nwait 0.2\nshow\nwait 0.5\nshow");
+		string output = Host.Run ("wait 3\nclick Play\nwait 0.5\nshow\nwait 0.9\nshow\nwait 0.2\nshow\nwait 0.5\nshow");
 		Assert.DoesNotContain ("[error]", output);
 		List<string> s = Host.Shows (output);
 		Assert.Contains ("sprite Fade\n", s [0]);
