@@ -247,15 +247,15 @@ internal static class Launcher
 			foreach (Transform t in traffic.OrderBy (t => t.position.z))
 			{
 				string lit = string.Concat (t.GetComponentsInChildren<Transform> (false).Where (c => c.tag == "IndicatorLeft" || c.tag == "IndicatorRight").Select (c => c.tag == "IndicatorLeft" ? " indicator left" : " indicator right"));
-				Console.WriteLine ("traffic " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m" + lit);
+				Console.WriteLine ("traffic " + place (t, player) + lit);
 			}
 			foreach (Transform t in shots.OrderBy (t => t.position.z))
 			{
-				Console.WriteLine ("shot " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
+				Console.WriteLine ("shot " + place (t, player));
 			}
 			foreach (Transform t in turbos.OrderBy (t => t.position.z))
 			{
-				Console.WriteLine ("turbo " + lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m");
+				Console.WriteLine ("turbo " + place (t, player));
 			}
 		}
 		else if (GameplayData.Offgame && scene.Panels [1].activeInHierarchy && !scene.Panels [0].activeInHierarchy)
@@ -309,6 +309,12 @@ internal static class Launcher
 		{
 			Console.WriteLine (indent + kind + " " + t.name + (text == null ? string.Empty : " \"" + text + "\""));
 		}
+	}
+
+	/// The object's lane and how far ahead of the player it is: `Middle +52 m`.
+	private static string place (Transform t, Transform player)
+	{
+		return lane (t.position.x) + " " + ((int)Math.Round (t.position.z - player.position.z)).ToString ("+0;-0;0", inv) + " m";
 	}
 
 	private static string lane (float x)
