@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 
 		// host member: the full-screen views (ads, videos) that the stand-ins show now, covering the screen
-		public static int Covering { get; set; }
+		public static int Covering { get; internal set; }
 
 		// host member
 		public static List<GameObject> Roots
