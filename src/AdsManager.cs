@@ -33,7 +33,7 @@ public class AdsManager : MonoBehaviour {
 
 			Bridge.fetchHZInterstitialAd("main-menu");
 			Bridge.fetchHZIncentivizedAd("save-me");
-			admobAds = AdMobAds.Create(AdsManagerData.Instance.android_admobPremiumAdUnit);
+			admobAds = AdMobAds.Create(Application.platform == RuntimePlatform.IPhonePlayer ? AdsManagerData.Instance.iOS_admobPremiumAdUnit : AdsManagerData.Instance.android_admobPremiumAdUnit);
 			admobAds.OnAdClosed += HandleOnAdClosed;			
 			admobAds.OnAdFailedToLoad += HandleOnAdFailedLoaded;
 			admobAds.OnAdOpening += HandleOnAdOpened;
@@ -92,6 +92,12 @@ public class AdsManager : MonoBehaviour {
 
 	private void OnApplicationDidBecomeActive()
 	{
+	}
+
+	void OnDestroy()
+	{
+		Bridge.InterstitialAdDisplayListenerDelegate -= InterstitialAdDisplayListener;
+		Bridge.IncentivizedAdDisplayListenerDelegate -= IncentivizedAdDisplayListener;
 	}
 
 	IEnumerator showPromotionDelayed()

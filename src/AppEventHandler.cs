@@ -121,6 +121,15 @@ public class AppEventHandler : MonoBehaviour
 		Database.SaveToDisk ();
 	}
 
+	private void OnDestroy ()
+	{
+		Bridge.OnPlayerDisconnected -= OnPlayerDisconnected;
+		Bridge.OnGameCenterAuth -= OnGameCenterAuth;
+		Bridge.OnScoreLoaded -= OnScoreLoaded;
+		EventManager.EndRace -= endRaceHandler;
+		EventManager.InitGameCenter -= initGameCenterHandler;
+	}
+
 	private void Update ()
 	{
 		if (Input.GetKeyUp (KeyCode.Escape)) {

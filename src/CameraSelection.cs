@@ -223,9 +223,9 @@ public sealed class CameraSelection : MonoBehaviour
     #region CALLBACKS
     private void focusPlayerHandler(object sender, FocusPlayerEventArgs e)
     {
-        // Refocusing while already Selecting keeps the current drift phase. From any other state
-        // the drift restarts at 0.
-        if (camState != CamState.Selecting) setSelectingState();
+        // Refocusing while already Selecting keeps the current drift phase, and Beginning goes on
+        // until the camera is near. From any other state the drift restarts at 0.
+        if (camState != CamState.Selecting && camState != CamState.Beginning) setSelectingState();
 
         target = CoreConfig.Instance.players[e.FocusedPlayer].playerSelection.transform;
     }

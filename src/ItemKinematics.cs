@@ -17,6 +17,7 @@ public sealed class ItemKinematics : MonoBehaviour {
 	}
 
 	void OnDisable () {
+		EventManager.SpawnItem					-= startRunningHandler;
 		EventManager.EndRace					-= endRunningHandler;
     	EventManager.RaceTimeOut                -= raceTimeOutHandler;
     	EventManager.AbortRaceTimeOut           -= abortRaceTimeOutHandler;

@@ -477,8 +477,9 @@ public abstract class Opponent : Character
 	void OnCollisionStay(Collision col)
 	{
 		bool otherIsPlayer = (col.gameObject.layer == playerLayer);
-		if(GameplayData.RaceTime - lastCollisionTime > timeIgnoreCollisionRepeated * 10f)
+		if(running && GameplayData.RaceTime - lastCollisionTime > timeIgnoreCollisionRepeated * 10f)
 		{
+			lastCollisionTime = GameplayData.RaceTime;
 			EventManager.OnOpponentExplosion(transform, otherIsPlayer);
 			
 			StartCoroutine(deadExplosion(30f, rb.position + transform.forward, 5f, 1f, 60f));

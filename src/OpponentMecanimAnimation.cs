@@ -45,10 +45,15 @@ public class OpponentMecanimAnimation : OpponentAnimation
             resetCondition();
             anim.SetBool(hitCondition, true);
             setLastCondition(hitCondition);
-            // The length read here is that of the layer-0 state playing now. The hit bool takes
-            // effect only on the next Animator update, so this may still be the run state.
-            Invoke("disableHit", anim.GetCurrentAnimatorStateInfo(0).length);
+            StartCoroutine(disableHitAfterHitState());
         }
+    }
+
+    private System.Collections.IEnumerator disableHitAfterHitState()
+    {
+        // The hit bool takes effect only on the next Animator update, so the hit state is read a frame later.
+        yield return 0;
+        Invoke("disableHit", anim.IsInTransition(0) ? anim.GetNextAnimatorStateInfo(0).length : anim.GetCurrentAnimatorStateInfo(0).length);
     }
 
     protected override void disableHit()

@@ -284,7 +284,7 @@ public abstract class Player : Character
             if (GameplayData.RaceTime - lastCollisionTime > timeIgnoreCollisionRepeated || e.Shot != lastCollisionObj)
             {
                 lastCollisionTime = GameplayData.RaceTime;
-                lastCollisionObj = this.gameObject;
+                lastCollisionObj = e.Shot;
 				hit (true, false, e.Shot.transform.position, transform, 3000f, 20000f); // shots hits front as default
             }
         }

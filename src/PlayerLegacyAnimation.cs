@@ -13,6 +13,7 @@ public class PlayerLegacyAnimation : PlayerAnimation {
         {
             if (!anim.IsPlaying("Run"))
             {
+                resetSlowMotion();
                 currentAnim = "Run";
                 if (fade) anim.CrossFade(currentAnim);
                 else anim.Play(currentAnim);
@@ -24,12 +25,11 @@ public class PlayerLegacyAnimation : PlayerAnimation {
     private IEnumerator slowMotion(float iniSpeed, float endSpeed, float deltaSpeed)
     {
         // Lowers the current clip's speed once per frame until it is at or below endSpeed. For 3,
-        // 0.5 and 0.02 that takes 125 frames. If pause sets the speed to 0, the loop exits on its
-        // next check.
+        // 0.5 and 0.02 that takes 125 frames. While pause holds the speed at 0, the loop waits.
         anim[currentAnim].speed = iniSpeed;
-        while(anim[currentAnim].speed > endSpeed)
+        while(anim[currentAnim].speed > endSpeed || anim[currentAnim].speed == 0)
         {
-            anim[currentAnim].speed -= deltaSpeed;
+            if (anim[currentAnim].speed != 0) anim[currentAnim].speed -= deltaSpeed;
             yield return 0;
         }
     }

@@ -22,9 +22,9 @@ public class PlayerMecanimAnimation : PlayerAnimation
 	{
 		anim.speed = iniSpeed;
 		
-		while(anim.speed > endSpeed)
+		while(anim.speed > endSpeed || anim.speed == 0)
 		{
-			anim.speed -= deltaSpeed;	
+			if(anim.speed != 0) anim.speed -= deltaSpeed;	
 			
 			yield return 0;
 		}
@@ -103,8 +103,15 @@ public class PlayerMecanimAnimation : PlayerAnimation
 			anim.SetBool(hitCondition, true);
 			setLastCondition(hitCondition);
 			
-			Invoke("disableHit", anim.GetCurrentAnimatorStateInfo(0).length);
+			StartCoroutine(disableHitAfterHitState());
 		}
+	}
+
+	private IEnumerator disableHitAfterHitState()
+	{
+		// The hit bool takes effect at the Animator's next update, so the hit state is read a frame later.
+		yield return 0;
+		Invoke("disableHit", anim.IsInTransition(0) ? anim.GetNextAnimatorStateInfo(0).length : anim.GetCurrentAnimatorStateInfo(0).length);
 	}
 	
 	protected override void disableHit()

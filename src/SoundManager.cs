@@ -451,8 +451,8 @@ public class SoundManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(delay);
 		// Same rule as playDelayed: a hit during the wait lets the hit sound keep the engine slot
-		// instead of being cut off.
-		if (!raceTimeOut && (Time.time - playerHitTime > delay))
+		// instead of being cut off. Idle does not cut off a turbo that started during the wait.
+		if (!raceTimeOut && (Time.time - playerHitTime > delay) && !(audio == idle && GameplayData.IsTurboEnabled))
 		{
 			playExclusive(audio);
 		}

@@ -247,6 +247,12 @@ public class UIManager : MonoBehaviour
         initPlatform();
     }
 
+    void OnDestroy()
+    {
+        removeListeners();
+        AlleTro.Bridge.OnPackageInstalled -= checkPackageInstalled;
+    }
+
     #endregion
 
     #region EventHandlers
@@ -277,6 +283,34 @@ public class UIManager : MonoBehaviour
         EventManager.DisableSlipSteam += disableSlipSteamHandler;
         EventManager.FocusPlayer += onFocusPlayerHandler;
         EventManager.PauseSaveMeTimer += pauseSaveMeTimerHandler;
+    }
+
+    void removeListeners()
+    {
+        EventManager.Loading -= loadingHandler;
+        EventManager.SelectToPlay -= selectToPlayHandler;
+        EventManager.StartRace -= startRaceHandler;
+        EventManager.RaceDead -= raceDeadHandler;
+        EventManager.EndRace -= endRaceHandler;
+        EventManager.EnableTurbo -= enableTurboHandler;
+        EventManager.DisableTurbo -= disableTurboHandler;
+        EventManager.StartTutorialStep -= startTutorialStepHandler;
+        EventManager.StartTutorialState -= startTutorialStateHandler;
+        EventManager.EndTutorial -= endTutorialHandler;
+        EventManager.TutorialCowntDown -= tutorialCowntDownHandler;
+        EventManager.PlayerInputKey -= playerInputKeyHandler;
+        EventManager.DeadEnd -= deadEndHandler;
+        EventManager.UnSuspend -= unSuspendHandler;
+        EventManager.AddExplosionMeters -= addExplosionMetersHandler;
+        EventManager.AddComboMeters -= addComboMetersHandler;
+        EventManager.AddTurboMeters -= addTurboMetersHandler;
+        EventManager.UnlockPlayer -= unlockPlayerHandler;
+        EventManager.UnlockAll -= unlockAllHandler;
+        EventManager.NoAds -= noAdsHandler;
+        EventManager.EnableSlipSteam -= enableSlipSteamHandler;
+        EventManager.DisableSlipSteam -= disableSlipSteamHandler;
+        EventManager.FocusPlayer -= onFocusPlayerHandler;
+        EventManager.PauseSaveMeTimer -= pauseSaveMeTimerHandler;
     }
 
 

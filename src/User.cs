@@ -39,11 +39,11 @@ public class User {
 
 	private void fetchUserId () {
 		string userId = PlayerPrefs.GetString ("UserId", string.Empty);
+		this.id = userId;
 		
 		if (string.IsNullOrEmpty (userId)) {
 			generateUserId ();
 		}
-		this.id = userId;
 	}
 
 	private void generateUserId () {

@@ -80,6 +80,49 @@ public class EngineTests : IDisposable
 	}
 
 	[Fact]
+	public void AnOpponentStuckAgainstAnythingForASecondExplodesOnce ()
+	{
+		startRace ();
+		GameObject op = opponent (20f);
+		var wall = new GameObject ("Wall");
+		wall.transform.position = new Vector3 (0f, 0f, 24.5f);
+		wall.AddComponent<BoxCollider> ().size = new Vector3 (10f, 5f, 4.5f);
+		int explosions = 0;
+		EventManager.OpponentExplosionEventHandler onExplosion = (s, e) => explosions++;
+		EventManager.OpponentExplosion += onExplosion;
+		GameplayData.RaceTime = 5f;
+		EngineHost.Run (1f);
+		EventManager.OpponentExplosion -= onExplosion;
+		Assert.Equal (1, explosions);
+		Assert.False (op.GetComponent<BoxCollider> ().enabled);
+	}
+
+	[Fact]
+	public void TheSelectionCameraComesInSlowlyFromAfarToThePlayerInFocus ()
+	{
+		var focused = new GameObject ("Selection");
+		var core = new GameObject ("Core");
+		core.SetActive (false);
+		core.AddComponent<CoreConfig> ().players = new List<CoreConfig.PlayerData> { new CoreConfig.PlayerData { playerSelection = focused } };
+		core.SetActive (true);
+		var go = new GameObject ("Main Camera");
+		go.SetActive (false);
+		go.AddComponent<Camera> ();
+		CameraSelection selection = go.AddComponent<CameraSelection> ();
+		selection.iniPosFromPlayerLand = new Vector3 (0f, 6f, -20f);
+		selection.posFromPlayerLand = new Vector3 (0f, 2f, -7f);
+		go.SetActive (true);
+		EngineHost.Frame ();
+		EventManager.OnLoadingEnded ();
+		EventManager.OnFocusPlayer (0);
+		EngineHost.Run (1f);
+		float distance = Vector3.Distance (go.transform.position, selection.posFromPlayerLand);
+		Assert.True (distance > 3f, "camera " + distance + " m from its resting place after 1 s");
+		EngineHost.Run (5f);
+		Assert.InRange (Vector3.Distance (go.transform.position, selection.posFromPlayerLand), 0f, 1.5f);
+	}
+
+	[Fact]
 	public void PoolManagerFillsItsPoolsWithInactiveCopiesAndReportsLoading ()
 	{
 		var progress = new List<float> ();
@@ -103,6 +146,48 @@ public class EngineTests : IDisposable
 			}
 		}
 		Assert.Equal (new[] { "Opponent[0]_Car", "Opponent[1]_Car", "Opponent[2]_Car", "Turbo[0]_Turbo", "Turbo[1]_Turbo" }, names);
+	}
+
+	[Fact]
+	public void TheSlowMotionOfATimeOutEndsWhenThePlayerRunsAgain ()
+	{
+		var go = new GameObject ("Model");
+		go.SetActive (false);
+		Animation anim = go.AddComponent<Animation> ();
+		foreach (string clip in new[] { "Run", "SlipSteam", "Hit", "Turbo", "TimeOut", "Dead" })
+		{
+			anim.AddClip (clip, 1f);
+		}
+		go.AddComponent<PlayerLegacyAnimation> ().anim = anim;
+		go.SetActive (true);
+		EventManager.OnRaceTimeOut ();
+		EngineHost.Run (0.5f);
+		EventManager.OnAbortRaceTimeOut ();
+		EngineHost.Run (3f);
+		Assert.True (anim.IsPlaying ("Run"));
+		Assert.Equal (1f, anim ["Run"].speed);
+	}
+
+	[Fact]
+	public void AFrontHitPlaysTheHitStateForItsOwnLength ()
+	{
+		GameplayData.GameplayState = Gameplay.State.Racing;
+		var go = new GameObject ("Model");
+		go.SetActive (false);
+		Animator anim = go.AddComponent<Animator> ();
+		foreach (string state in new[] { "run", "slipSteam", "hit", "turbo", "timeOut", "dead" })
+		{
+			anim.AddState (state, state == "hit" ? 0.5f : 2f);
+		}
+		go.AddComponent<PlayerMecanimAnimation> ().anim = anim;
+		go.SetActive (true);
+		EngineHost.Frame ();
+		EventManager.OnPlayerHit (true, false, Vector3.zero, go.transform);
+		EngineHost.Run (0.3f);
+		Assert.True (anim.GetBool ("hit"));
+		EngineHost.Run (0.4f);
+		Assert.False (anim.GetBool ("hit"));
+		Assert.True (anim.GetBool ("run"));
 	}
 
 	// The player, subscribed as Core does, in a race started with CoreConfig's default values.

@@ -453,7 +453,11 @@ namespace AlleTro
                     GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
                 if(score != null){
                 OnScoreLoaded((result.isSuccess),(int)score.score);
+                }else{
+                OnScoreLoaded((result.isSuccess),0);
                 }
+            }else{
+                OnScoreLoaded(false,0);
             }
         }
 

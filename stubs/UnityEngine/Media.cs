@@ -122,6 +122,8 @@ namespace UnityEngine
 		private Dictionary<string, bool> bools = new Dictionary<string, bool> ();
 		private Dictionary<string, float> lengths = new Dictionary<string, float> ();
 		private string lastSet;
+		private string current;
+		private int setFrame = -1;
 
 		public float speed { get; set; } = 1f;
 
@@ -142,19 +144,36 @@ namespace UnityEngine
 			bools [name] = value;
 			if (value)
 			{
+				if (setFrame != EngineHost.frameCount)
+				{
+					current = lastSet;
+				}
 				lastSet = name;
+				setFrame = EngineHost.frameCount;
 			}
 		}
 
-		// The state of the bool set true last.
+		// The state of the bool set true last; the Animator moves to it at its update, after this frame's
+		// scripts, so within the frame that set it the state before still plays. Transitions are instant.
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex)
 		{
 			float length = 0f;
-			if (lastSet != null)
+			string state = setFrame == EngineHost.frameCount ? current : lastSet;
+			if (state != null)
 			{
-				lengths.TryGetValue (lastSet, out length);
+				lengths.TryGetValue (state, out length);
 			}
 			return new AnimatorStateInfo { length = length };
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo (int layerIndex)
+		{
+			return new AnimatorStateInfo ();
+		}
+
+		public bool IsInTransition (int layerIndex)
+		{
+			return false;
 		}
 
 		internal override void onCloned ()
