@@ -218,13 +218,14 @@ internal sealed class Scene
 			go.AddComponent<OpponentVehicle> ();
 		}
 		GameObject model = child (go, "Model");
+		// On the root: the opponent's hits name its root, and OpponentAnimation plays only its own.
 		if (mecanim)
 		{
-			model.AddComponent<OpponentMecanimAnimation> ().anim = animator (model, "run", "hit");
+			go.AddComponent<OpponentMecanimAnimation> ().anim = animator (model, "run", "hit");
 		}
 		else
 		{
-			model.AddComponent<OpponentLegacyAnimation> ().anim = animation (model, "Run", "Hit");
+			go.AddComponent<OpponentLegacyAnimation> ().anim = animation (model, "Run", "Hit");
 		}
 		GameObject shot = child (go, "ShotParent");
 		shot.tag = "Shot";
