@@ -22,10 +22,10 @@ public class AdsManager : MonoBehaviour {
 		if (AppEventHandler.IsiOSorAndroid)
 		{
 
-			Bridge.startHeyzapAds("YOUR_HEYZAP_PUBLISHER_ID","FLAG_NO_OPTIONS");
+			Bridge.startHeyzapAds("YOUR_HEYZAP_PUBLISHER_ID",Bridge.FlagNoOptions);
 
-			Bridge.setDisplayListenerHeyzapAds("InterstitialAdDisplayListener");
-			Bridge.setDisplayListenerHeyzapAds("IncentivizedAdDisplayListener");
+			Bridge.setDisplayListenerHeyzapAds(Bridge.InterstitialAdDisplayListenerHeyzap);
+			Bridge.setDisplayListenerHeyzapAds(Bridge.IncentivizedAdDisplayListenerHeyzap);
 
 			Bridge.InterstitialAdDisplayListenerDelegate += InterstitialAdDisplayListener;
 

@@ -1028,7 +1028,7 @@ public class UIManager : MonoBehaviour
     // CHECK IF SOCIAL NETOWRKS ARE INSTALLED ON THE DEVICE
     void enableSocialNetworks()
     {
-        AlleTro.Bridge.addEventListener("PACKAGE_INSTALLED");
+        AlleTro.Bridge.addEventListener(AlleTro.Bridge.PackageInstalled);
         AlleTro.Bridge.OnPackageInstalled += checkPackageInstalled;
 
         AlleTro.Bridge.CheckIsPackageInstalled(facebookURL);
