@@ -37,18 +37,18 @@ public sealed class LaneManager : MonoBehaviour
 	#region Listeners
 	private void addListeners()
 	{
-		EventManager.PlayerInputKey += new EventManager.PlayerInputKeyEventHandler(playerInputKeyHandler);
-		EventManager.SpawnFreeObj += new EventManager.SpawnFreeObjEventHandler(spawnFreeObjHandler);
-		EventManager.StartRace += new EventManager.StartRaceEventHandler(startRaceHandler);
-		EventManager.NextLane += new EventManager.NextLaneEventHandler(nextLaneHandler);
+		EventManager.PlayerInputKey += playerInputKeyHandler;
+		EventManager.SpawnFreeObj += spawnFreeObjHandler;
+		EventManager.StartRace += startRaceHandler;
+		EventManager.NextLane += nextLaneHandler;
 	}
 	
 	private void removeListeners()
 	{
-		EventManager.PlayerInputKey -= new EventManager.PlayerInputKeyEventHandler(playerInputKeyHandler);
-		EventManager.SpawnFreeObj -= new EventManager.SpawnFreeObjEventHandler(spawnFreeObjHandler);
-		EventManager.StartRace -= new EventManager.StartRaceEventHandler(startRaceHandler);
-		EventManager.NextLane -= new EventManager.NextLaneEventHandler(nextLaneHandler);
+		EventManager.PlayerInputKey -= playerInputKeyHandler;
+		EventManager.SpawnFreeObj -= spawnFreeObjHandler;
+		EventManager.StartRace -= startRaceHandler;
+		EventManager.NextLane -= nextLaneHandler;
 	}
 	
 	private void startRaceHandler(object sender, StartRaceEventArgs e)

@@ -29,11 +29,6 @@ public abstract class Opponent : Character
 
 	private bool initialized;
 
-	protected Opponent()
-	{
-		
-	}
-
 	private void init()
 	{
 		if(!initialized)
@@ -74,32 +69,32 @@ public abstract class Opponent : Character
 		myCollider.enabled = true;
 		rb.useGravity = false;
 		
-		EventManager.SpawnOpponent += new EventManager.SpawnOpponentEventHandler(StartRunningHandler);
-		EventManager.EndRace += new EventManager.EndRaceEventHandler(EndRunningHandler);
-		EventManager.OpponentRandomChangeLane += new EventManager.OpponentRandomChangeLaneEventHandler(opponentRandomChangeLaneHandler);
-		EventManager.Pause += new EventManager.PauseEventHandler(pauseHandler);
-		EventManager.Resume += new EventManager.ResumeEventHandler(resumeHandler);
-		EventManager.GetItemSlipSteam += new EventManager.GetItemSlipSteamEventHandler(getItemSlipsteamHandler);
-		EventManager.PlayerHit += new EventManager.PlayerHitEventHandler(playerHitHandler);
-		EventManager.PlayerHitEnded += new EventManager.PlayerHitEndedEventHandler(playerHitEndedHandler);
-		EventManager.EnableTurbo += new EventManager.EnableTurboEventHandler(enableTurboHandler);
-		EventManager.DisableTurbo += new EventManager.DisableTurboEventHandler(disableTurboHandler);	
-		EventManager.EnableSlipSteam += new EventManager.EnableSlipSteamEventHandler(enableSlipSteamHandler);	
+		EventManager.SpawnOpponent += StartRunningHandler;
+		EventManager.EndRace += EndRunningHandler;
+		EventManager.OpponentRandomChangeLane += opponentRandomChangeLaneHandler;
+		EventManager.Pause += pauseHandler;
+		EventManager.Resume += resumeHandler;
+		EventManager.GetItemSlipSteam += getItemSlipsteamHandler;
+		EventManager.PlayerHit += playerHitHandler;
+		EventManager.PlayerHitEnded += playerHitEndedHandler;
+		EventManager.EnableTurbo += enableTurboHandler;
+		EventManager.DisableTurbo += disableTurboHandler;	
+		EventManager.EnableSlipSteam += enableSlipSteamHandler;	
 	}
 	
 	void OnDisable()
 	{
-		EventManager.SpawnOpponent -= new EventManager.SpawnOpponentEventHandler(StartRunningHandler);
-		EventManager.EndRace -= new EventManager.EndRaceEventHandler(EndRunningHandler);
-		EventManager.OpponentRandomChangeLane -= new EventManager.OpponentRandomChangeLaneEventHandler(opponentRandomChangeLaneHandler);
-		EventManager.Pause -= new EventManager.PauseEventHandler(pauseHandler);
-		EventManager.Resume -= new EventManager.ResumeEventHandler(resumeHandler);
-		EventManager.GetItemSlipSteam -= new EventManager.GetItemSlipSteamEventHandler(getItemSlipsteamHandler);
-		EventManager.PlayerHit -= new EventManager.PlayerHitEventHandler(playerHitHandler);
-		EventManager.PlayerHitEnded -= new EventManager.PlayerHitEndedEventHandler(playerHitEndedHandler);
-		EventManager.EnableTurbo -= new EventManager.EnableTurboEventHandler(enableTurboHandler);
-		EventManager.DisableTurbo -= new EventManager.DisableTurboEventHandler(disableTurboHandler);	
-		EventManager.EnableSlipSteam -= new EventManager.EnableSlipSteamEventHandler(enableSlipSteamHandler);	
+		EventManager.SpawnOpponent -= StartRunningHandler;
+		EventManager.EndRace -= EndRunningHandler;
+		EventManager.OpponentRandomChangeLane -= opponentRandomChangeLaneHandler;
+		EventManager.Pause -= pauseHandler;
+		EventManager.Resume -= resumeHandler;
+		EventManager.GetItemSlipSteam -= getItemSlipsteamHandler;
+		EventManager.PlayerHit -= playerHitHandler;
+		EventManager.PlayerHitEnded -= playerHitEndedHandler;
+		EventManager.EnableTurbo -= enableTurboHandler;
+		EventManager.DisableTurbo -= disableTurboHandler;	
+		EventManager.EnableSlipSteam -= enableSlipSteamHandler;	
 	}
 	
 	void FixedUpdate()
@@ -255,7 +250,7 @@ public abstract class Opponent : Character
 
 	public override void StartRunningHandler(object sender, System.EventArgs e)
 	{
-		EventManager.SpawnOpponent -= new EventManager.SpawnOpponentEventHandler(StartRunningHandler);
+		EventManager.SpawnOpponent -= StartRunningHandler;
 
 		SpawnOpponentEventArgs newEvent = e as SpawnOpponentEventArgs;
 
