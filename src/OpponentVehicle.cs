@@ -60,23 +60,23 @@ public class OpponentVehicle : Opponent
 
 	private void enableIndicator(Indicator indicator)
 	{
-		GameObject indicadorToigle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
-		indicadorToigle.SetActive(true);
+		GameObject indicatorToggle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
+		indicatorToggle.SetActive(true);
 		flashingIndicator = indicator;
 		indicatorTime = GameplayData.RaceTime;
 	}
 
 	private void disableIndicator(Indicator indicator)
 	{
-		GameObject indicadorToigle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
-		indicadorToigle.SetActive(false);
+		GameObject indicatorToggle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
+		indicatorToggle.SetActive(false);
 		flashingIndicator = Indicator.None;
 	}
 
 	private void flashIndicator(Indicator indicator)
 	{
-		GameObject indicadorToigle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
-		indicadorToigle.SetActive(!indicadorToigle.activeSelf);
+		GameObject indicatorToggle = (indicator == Indicator.Left ? lightIndicatorLeft : lightIndicatorRight);
+		indicatorToggle.SetActive(!indicatorToggle.activeSelf);
 		indicatorTime = GameplayData.RaceTime;
 	}
 
