@@ -32,7 +32,7 @@ public class CrossPromotion : MonoBehaviour
 	{
 		DisableCrossPromotion ();
 
-		ParseInitializeBehaviour parseInitializeBehaviour = gameObject.AddComponent<ParseInitializeBehaviour> ();
+		gameObject.AddComponent<ParseInitializeBehaviour> ();
 		ParseClient.Initialize ("YOUR_PARSE_APP_ID", "", "https://promo-server.example/parse/");
 
 		CrossPromotionsController promoController = gameObject.AddComponent<CrossPromotionsController> ();

@@ -2,8 +2,4 @@ using UnityEngine;
 
 public class OpponentAnimal : Opponent
 {
-	public OpponentAnimal()
-	{
-
-	}
 }

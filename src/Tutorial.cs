@@ -48,7 +48,7 @@ public class Tutorial : MonoBehaviour {
 	float distFarStop_PlayerFast;
 	float distNearStop_PlayerSlow;
 	float distNearStop_PlayerFast;
-	LayerMask opponentLayer;
+	int opponentLayer;
 	int lastOpponentID;
 	float endingDuration            = 5f;
 	float endingCountDownDuration   = 2f;
@@ -58,7 +58,7 @@ public class Tutorial : MonoBehaviour {
 	BoxCollider playerCol;
 
 	void OnEnable () {
-		opponentLayer			= (LayerMask)LayerMask.NameToLayer("Opponent");
+		opponentLayer			= LayerMask.NameToLayer("Opponent");
 		addListeners();
 	}
 
@@ -139,7 +139,7 @@ public class Tutorial : MonoBehaviour {
 
 		RaycastHit hit;
 		Vector3 rayOrigin			= GameplayData.Player.transform.position + Vector3.forward * ( playerCol.center.z + playerCol.size.z * 2f ) + Vector3.up*0.5f;
-		LayerMask mask				= (1<<(int)opponentLayer);
+		LayerMask mask				= (1<<opponentLayer);
 		if( Physics.Raycast( rayOrigin, Vector3.forward, out hit, stopDistance, mask ) && lastOpponentID != hit.collider.GetInstanceID()  )
 		{
 			lastOpponentID			= hit.collider.GetInstanceID();

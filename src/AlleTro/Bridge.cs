@@ -205,15 +205,7 @@ namespace AlleTro
     public static ProductTemplate GetProductById(string productId)
     {
         GoogleProductTemplate androidProduct = AndroidInAppPurchaseManager.Instance.Inventory.GetProductDetails(productId);
-        ProductTemplate result = androidProduct != null ? ProductTemplate.Cast(androidProduct) : null;
-        if (result != null)
-        {
-            return result;
-        }
-        else
-        {
-            return null;
-        }
+        return androidProduct != null ? ProductTemplate.Cast(androidProduct) : null;
     }
 
     public static void RetrieveProducDetails()
@@ -452,9 +444,9 @@ namespace AlleTro
                 GPScore score = board.GetCurrentPlayerScore(
                     GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
                 if(score != null){
-                OnScoreLoaded((result.isSuccess),(int)score.score);
+                OnScoreLoaded(result.isSuccess,(int)score.score);
                 }else{
-                OnScoreLoaded((result.isSuccess),0);
+                OnScoreLoaded(result.isSuccess,0);
                 }
             }else{
                 OnScoreLoaded(false,0);
