@@ -185,9 +185,9 @@ public class UIManager : MonoBehaviour
 
     private Tutorial.TutorialStep tutorialStep;
 
-    private string facebookURL = "com.facebook.katana";
-    private string twitterURL = "com.twitter.android";
-    private string googlePlusURL = "com.google.android.apps.plus";
+    private string facebookPackage = "com.facebook.katana";
+    private string twitterPackage = "com.twitter.android";
+    private string googlePlusPackage = "com.google.android.apps.plus";
 
     #endregion
 
@@ -1031,24 +1031,24 @@ public class UIManager : MonoBehaviour
         AlleTro.Bridge.addEventListener(AlleTro.Bridge.PackageInstalled);
         AlleTro.Bridge.OnPackageInstalled += checkPackageInstalled;
 
-        AlleTro.Bridge.CheckIsPackageInstalled(facebookURL);
+        AlleTro.Bridge.CheckIsPackageInstalled(facebookPackage);
 
-        AlleTro.Bridge.CheckIsPackageInstalled(twitterURL);
+        AlleTro.Bridge.CheckIsPackageInstalled(twitterPackage);
 
-        AlleTro.Bridge.CheckIsPackageInstalled(googlePlusURL);
+        AlleTro.Bridge.CheckIsPackageInstalled(googlePlusPackage);
     }
 
     void checkPackageInstalled(String packageName, bool result)
     {
-        if (packageName == facebookURL)
+        if (packageName == facebookPackage)
         {
             facebookInstalled = result;
         }
-        else if (packageName == twitterURL)
+        else if (packageName == twitterPackage)
         {
             twitterInstalled = result;
         }
-        else if (packageName == googlePlusURL)
+        else if (packageName == googlePlusPackage)
         {
             googleInstalled = result;
         }
